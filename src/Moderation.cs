@@ -1,0 +1,10 @@
+using Unity.Collections;
+using Unity.Netcode;
+using UnityEngine;
+
+/// <summary>
+/// Empty component; it has no behavior of its own.
+/// </summary>
+public class Moderation : MonoBehaviour
+{
+}
