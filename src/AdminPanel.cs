@@ -44,10 +44,10 @@ public class AdminPanel : MonoBehaviour
         }
 
         _goPublicButton.onClick.AddListener(GoPublic);
+        _settings = _settingsContainer.GetComponentsInChildren<AdminPanelSetting>().ToList();
+
         // Everything starts locked until the room admin is known or the room is confirmed private.
         UpdateInteractableState(false);
-
-        _settings = _settingsContainer.GetComponentsInChildren<AdminPanelSetting>().ToList();
 
         Logger.Log($"{_logStart} room private: {!roomIsPublic}");
     }

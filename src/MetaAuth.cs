@@ -41,7 +41,7 @@ public class MetaAuth : MonoBehaviour
 
     private void Start()
     {
-        
+        SceneManager.sceneLoaded += OnSceneLoaded;
     }
 
     private void OnDestroy()
@@ -108,8 +108,8 @@ public class MetaAuth : MonoBehaviour
 
     public void SendFriendRequest(ulong userID)
     {
-        // _user is null until GetUserInfoCallback succeeds, so this log line needs it set first.
-        Logger.Log($"{_logStart} [{nameof(SendFriendRequest)}] From {_user.ID} to {userID}");
+        // _user is null until GetUserInfoCallback succeeds.
+        Logger.Log($"{_logStart} [{nameof(SendFriendRequest)}] From {_user?.ID} to {userID}");
 
         if (!Core.IsInitialized())
         {

@@ -1,0 +1,11 @@
+/// <summary>
+/// Addresses of games that matchmaking should not join again.
+/// </summary>
+public class GamesToExclude
+{
+    private readonly string[] _addresses;
+
+    public GamesToExclude(params string[] addresses) => _addresses = addresses;
+
+    public string Addresses() => string.Join(",", _addresses);
+}

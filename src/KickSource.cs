@@ -1,0 +1,5 @@
+public enum KickSource
+{
+    Cheating,
+    LoadingTimeout
+}

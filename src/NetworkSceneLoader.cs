@@ -1,0 +1,19 @@
+using Unity.Netcode;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// Loads a level for the server and its clients and makes it the active scene.
+/// </summary>
+public class NetworkSceneLoader : MonoBehaviour
+{
+    public static NetworkSceneLoader Instance { get; private set; }
+
+    private void Awake() => Instance = this;
+
+    public void LoadLevel(string scene, LoadSceneMode mode)
+    {
+        NetworkManager.Singleton.SceneManager.LoadScene(scene, mode);
+        SceneManager.SetActiveScene(SceneManager.GetSceneByName(scene));
+    }
+}
