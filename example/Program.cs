@@ -1,8 +1,6 @@
-// The host's part, which Unity plays for the game: it builds what the server's scene ("server") or a
-// client's scenes ("client") hold, fills their serialized fields as the scene would, stands in for what
-// reaches this process from outside (players connecting, the server's networked objects, the player's
-// picks), and runs frames for a few seconds. It plays no game flow of its own.
-using System;
+// The host's (Unity's) part: builds what the server's scene ("server") or a client's scenes ("client")
+// hold, fills their serialized fields, stands in for what reaches this process from outside (players
+// connecting, the server's networked objects, the player's picks) and runs frames for a few seconds.
 using System.Collections.Generic;
 using System.IO;
 using MasterServerToolkit.MasterServer;
@@ -20,25 +18,20 @@ public static class Host
 {
     public const string JoinCode = "K7Q2";
 
-    public static int Main(string[] args)
+    public static void Main(string[] args)
     {
-        if (args.Length == 0 || (args[0] != "server" && args[0] != "client"))
-        {
-            Console.Error.WriteLine("usage: server|client [-mstRoomName NAME] [-mstRoomIsPrivate] [-mstRoomReloadsLimit N] [-mstRoomPersistent]");
-            return 2;
-        }
-        if (args[0] == "server")
-        {
-            ServerScene();
-            Player(1, "Red");
-            Player(2, "Blue");
-        }
-        else
+        if (args.Length > 0 && args[0] == "client")
         {
             ClientScenes(Path.GetTempPath());
         }
+        else
+        {
+            ServerScene();
+            Engine.Step();
+            Player(1, "Red");
+            Player(2, "Blue");
+        }
         Engine.Run(3);
-        return 0;
     }
 
     private static GameObject Child(GameObject parent, string name)
@@ -48,7 +41,7 @@ public static class Host
         return go;
     }
 
-    /// <summary>The server's scene; its first frame starts the server.</summary>
+    // The server's scene, whose first frame starts the server.
     public static void ServerScene()
     {
         Engine.Build(() =>
@@ -64,7 +57,6 @@ public static class Host
             new GameObject("Red start").AddComponent<StartArea>().With("_team", "Red").transform.position = new Vector3(-20, 0, 0);
             return new GameObject("Blue start").AddComponent<StartArea>().With("_team", "Blue").transform.position = new Vector3(20, 0, 0);
         });
-        Engine.Step();
     }
 
     public static GameMode GameModePrefab()
@@ -77,7 +69,7 @@ public static class Host
         return prefab.AddComponent<GameMode>();
     }
 
-    /// <summary>A client connects: its player object is built and spawned for it.</summary>
+    // A client connects: its player object is built and spawned for it.
     public static Player Player(ulong clientId, string team = null)
     {
         Player player = Engine.Build(() =>
@@ -112,14 +104,11 @@ public static class Host
             .With("_ratingInfo", ScriptableObject.CreateInstance<RatingInfo>().With("_groups", groups));
     }
 
-    /// <summary>
-    /// The client's start scene; the player joins the private room the server registered by its code;
-    /// then the playground, where the server's game mode and this client's player arrive.
-    /// </summary>
+    // The client's start scene; the player joins by its code the private room that the server
+    // registered; then the playground, where the server's game mode and this client's player arrive.
     public static AdminPanel ClientScenes(string layoutsFolder)
     {
-        Users.LoggedInUser = new User { DisplayName = "Player", ID = 1001, OculusID = "player" };
-        Users.Friends.Add(new User { DisplayName = "Friend", ID = 1002, OculusID = "friend" });
+        Users.LoggedInUser = new User { DisplayName = "Player", ID = 1001 };
         Engine.Build(() =>
         {
             new GameObject("NetworkManager").AddComponent<NetworkManager>();

@@ -16,7 +16,6 @@ public class AdminPanelSetting : MonoBehaviour
     {
         _interactor = interactor;
         _dropdown.onValueChanged.AddListener(OnValueChanged);
-        Logger.Log($"[AdminPanelSetting] {_option} set up for {modeInfo.Name}");
     }
 
     public void UpdateInteractableState(bool state) => _dropdown.interactable = state;

@@ -1,10 +1,6 @@
 using Unity.Netcode;
 using UnityEngine.Events;
-using UnityEngine.SceneManagement;
 
-/// <summary>
-/// The game mode's link between the server and the clients.
-/// </summary>
 public class ClientServerInteractor : NetworkBehaviour
 {
     public event UnityAction<State> ModeStateChanged;
@@ -26,9 +22,6 @@ public class ClientServerInteractor : NetworkBehaviour
 
     private void OnDestroy() => ObjectsRegistry.Unregister(this);
 
-    /// <summary>
-    /// Called by the game mode as it enters a new state.
-    /// </summary>
     public void SetModeState(State state) => ModeStateChanged?.Invoke(state);
 
     public void CustomLayoutUploadRequest()
@@ -48,23 +41,17 @@ public class ClientServerInteractor : NetworkBehaviour
     }
 
     /// <summary>
-    /// Every client loads the scene that the server reloaded into, then reports back.
+    /// Every client, which the network scene manager has moved to the reload scene, reports back.
     /// </summary>
-    public void NetworkRestart() => RestartClientRpc(SceneManager.GetActiveScene().name);
+    public void NetworkRestart() => RestartClientRpc();
 
     [ClientRpc]
-    private void RestartClientRpc(string scene)
+    private void RestartClientRpc()
     {
-        if (!IsClient)
+        if (IsClient)
         {
-            return;
+            RestartLevelLoadedServerRpc(NetworkManager.LocalClientId);
         }
-        if (SceneManager.GetActiveScene().name != scene)
-        {
-            SceneManager.LoadScene(scene, LoadSceneMode.Additive);
-            SceneManager.SetActiveScene(SceneManager.GetSceneByName(scene));
-        }
-        RestartLevelLoadedServerRpc(NetworkManager.LocalClientId);
     }
 
     [ServerRpc(RequireOwnership = false)]

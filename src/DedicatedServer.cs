@@ -24,9 +24,6 @@ public class DedicatedServer : MonoBehaviour
         OpenRoom(true);
     }
 
-    /// <summary>
-    /// Spawns a new game mode, which then is the game's.
-    /// </summary>
     public void Restart()
     {
         _game.GameMode = Instantiate(_gameModePrefab);

@@ -1,6 +1,3 @@
-/// <summary>
-/// Addresses of games that matchmaking should not join again.
-/// </summary>
 public class GamesToExclude
 {
     private readonly string[] _addresses;

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Swinging the hands speeds the player up, at most by MaxSpeedBoost times.
-/// </summary>
 public class HandsBoost : MonoBehaviour
 {
     [SerializeField] private float _maxSpeedBoost = 1;

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Inspector slider from min to max that snaps to step.
-/// </summary>
 public class SnapRangeAttribute : PropertyAttribute
 {
     public readonly float Min, Max, Step;
@@ -10,7 +7,4 @@ public class SnapRangeAttribute : PropertyAttribute
     public SnapRangeAttribute(float min, float max, float step) => (Min, Max, Step) = (min, max, step);
 }
 
-/// <summary>
-/// Inspector choice of the build's scenes for a string field.
-/// </summary>
 public class SceneAttribute : PropertyAttribute { }

@@ -2,9 +2,6 @@ using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-/// <summary>
-/// Loads a level for the server and its clients and makes it the active scene.
-/// </summary>
 public class NetworkSceneLoader : MonoBehaviour
 {
     public static NetworkSceneLoader Instance { get; private set; }

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Live objects that other scripts look up by type; each registers itself while it lives.
-/// </summary>
 public static class ObjectsRegistry
 {
     private static readonly List<MonoBehaviour> _objects = new List<MonoBehaviour>();

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A player in the scene, local or remote; listed in PlayersRegistry while it lives.
-/// </summary>
 public class Player : MonoBehaviour
 {
     public NetworkPlayer Network => GetComponent<NetworkPlayer>();

@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.XR.Interaction.Toolkit;
 
-/// <summary>
-/// The parts of a player's rig that other scripts reach.
-/// </summary>
 public class PlayerData : MonoBehaviour
 {
     public XRBaseInteractor leftHandInteractor;

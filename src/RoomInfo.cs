@@ -2,9 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Runtime.Configs;
 
-/// <summary>
-/// A room the player picked to join or create.
-/// </summary>
 [System.Serializable]
 public class RoomInfo
 {

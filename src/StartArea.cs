@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Where a team starts; registered while it lives.
-/// </summary>
 public class StartArea : MonoBehaviour
 {
     [SerializeField] private string _team;

@@ -24,9 +24,6 @@ public static class Utils
 
     public static void WaitAndPerform(float seconds, Action action) => Perform(WaitForSeconds(seconds), action);
 
-    /// <summary>
-    /// Performs the action on the next frame.
-    /// </summary>
     public static void W1Frame(Action action) => Perform(null, action);
 
     private static void Perform(object wait, Action action)

@@ -12,7 +12,6 @@ namespace MasterServerToolkit.MasterServer
         private readonly Dictionary<string, string> _values = new();
 
         public void Add(string key) => Add(key, "");
-        // Add never replaces a value; Set does.
         public void Add(string key, object value) => _values.TryAdd(key, Convert.ToString(value));
         public void Set(string key, object value) => _values[key] = Convert.ToString(value);
         public bool Has(string key) => _values.ContainsKey(key);
@@ -23,25 +22,17 @@ namespace MasterServerToolkit.MasterServer
 
     public class MstArgs
     {
-        public MstArgs(string[] args)
-        {
-            RoomName = args.SkipWhile(a => a != "-mstRoomName").Skip(1).FirstOrDefault() ?? "Room";
-            RoomIsPrivate = args.Contains("-mstRoomIsPrivate");
-            RoomReloadsLimit = int.TryParse(args.SkipWhile(a => a != "-mstRoomReloadsLimit").Skip(1).FirstOrDefault(), out int n) ? n : -1;
-            RoomPersistent = args.Contains("-mstRoomPersistent");
-        }
+        private readonly string[] _args;
+        public MstArgs(string[] args) => _args = args;
+        private string Value(string key) => _args.SkipWhile(a => a != key).Skip(1).FirstOrDefault();
 
-        public string RoomName { get; }
-        public bool RoomIsPrivate { get; }
-        public int RoomReloadsLimit { get; }
-        public bool RoomPersistent { get; }
+        public string RoomName => Value("-mstRoomName") ?? "Room";
+        public bool RoomIsPrivate => _args.Contains("-mstRoomIsPrivate");
+        public int RoomReloadsLimit => int.TryParse(Value("-mstRoomReloadsLimit"), out int n) ? n : -1;
+        public bool RoomPersistent => _args.Contains("-mstRoomPersistent");
     }
 
-    public class GameInfoPacket
-    {
-        public string Name { get; set; }
-        public MstProperties Properties { get; } = new();
-    }
+    public class GameInfoPacket { public MstProperties Properties { get; } = new(); }
 
     public class RoomOptions
     {
@@ -55,10 +46,9 @@ namespace MasterServerToolkit.MasterServer
         public RoomOptions Options { get; private set; }
         public void SaveOptions(RoomOptions options) => Options = options;
 
-        // What the master lists: the custom options with the room's name and visibility.
         internal GameInfoPacket ToPacket()
         {
-            GameInfoPacket game = new GameInfoPacket { Name = Options.Name };
+            GameInfoPacket game = new GameInfoPacket();
             foreach (var p in Options.CustomOptions.ToDictionary()) game.Properties.Set(p.Key, p.Value);
             game.Properties.Set("mst.roomName", Options.Name);
             game.Properties.Set("mst.roomIsPublic", Options.IsPublic);
@@ -69,7 +59,6 @@ namespace MasterServerToolkit.MasterServer
     public class RoomsClient
     {
         internal readonly List<RoomController> rooms = new();
-        // The room that this process registered last.
         public RoomController Current => rooms.LastOrDefault();
 
         public void RegisterRoom(RoomOptions options, Action<RoomController, string> callback)
@@ -96,7 +85,6 @@ namespace MasterServerToolkit.MasterServer
         public static MstArgs Args { get; set; } = new MstArgs(Environment.GetCommandLineArgs());
         public static MstServer Server { get; private set; } = new();
         public static MstClient Client { get; } = new();
-        // A new master knows no room.
         public static void Reset() => Server = new MstServer();
     }
 }

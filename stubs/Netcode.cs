@@ -1,6 +1,6 @@
 // Stand-in for Unity Netcode for GameObjects. Not Netcode: there is no transport. A process is a
-// server, a client or a host (both); an RPC is a direct call of its method, so its body runs in this
-// process, on the same networked objects.
+// server, a client (id 1) or a host (both, id 0); an RPC is a direct call of its method, so its body
+// runs in this process, on the same networked objects.
 using System.Linq;
 using UnityEngine;
 
@@ -13,7 +13,6 @@ namespace Unity.Netcode
         public bool IsServer { get; private set; }
         public bool IsClient { get; private set; }
         public bool IsListening => IsServer || IsClient;
-        // A lone client gets the first id that a server hands out.
         public ulong LocalClientId { get; private set; }
         public NetworkSceneManager SceneManager { get; } = new();
 
@@ -27,18 +26,15 @@ namespace Unity.Netcode
         public bool StartClient() => Begin(false, true, 1);
         public bool StartHost() => Begin(true, true, ServerClientId);
 
-        // A running manager refuses to start again.
         private bool Begin(bool server, bool client, ulong clientId)
         {
             if (IsListening) return false;
             (IsServer, IsClient, LocalClientId) = (server, client, clientId);
-            Debug.Log($"[Netcode] Started; server: {server}, client: {client}");
             return true;
         }
 
         public void Shutdown() => (IsServer, IsClient) = (false, false);
 
-        // The client's player object is despawned and destroyed.
         public void DisconnectClient(ulong clientId)
         {
             Debug.Log($"[Netcode] Client {clientId} disconnected");

@@ -12,10 +12,8 @@ namespace Oculus.Platform
         public static bool IsInitialized() => _initialized;
 
         public static Request<PlatformInitialize> AsyncInitialize(string appId) =>
-            new(Message.MessageType.Platform_InitializeAndroidAsynchronous, new PlatformInitialize(),
-                (_initialized = !string.IsNullOrEmpty(appId)) ? null : "No app id");
+            new(new PlatformInitialize(), (_initialized = !string.IsNullOrEmpty(appId)) ? null : "No app id");
 
-        // A new run: no platform session and no input yet.
         public static void Reset()
         {
             _initialized = false;
@@ -28,25 +26,23 @@ namespace Oculus.Platform
     public class Request<T>
     {
         private readonly Message<T> _message;
-        public Request(Message.MessageType type, T data, string error) => _message = new Message<T> { Type = type, Data = data, Error = error };
+        public Request(T data, string error) => _message = new Message<T> { Data = data, Error = error };
         public void OnComplete(Action<Message<T>> callback) => callback(_message);
     }
 
     public class Error
     {
-        public int Code { get; set; }
-        public int HttpCode { get; set; }
-        public string Message { get; set; }
+        public int Code => 1;
+        public int HttpCode => 400;
+        public string Message { get; init; }
     }
 
     public class Message
     {
-        public enum MessageType { Platform_InitializeAndroidAsynchronous, User_GetLoggedInUser, User_GetLoggedInUserFriends }
-
         internal string Error;
-        public MessageType Type { get; internal set; }
+        public string Type => GetType().GenericTypeArguments[0].Name;
         public bool IsError => Error != null;
-        public Error GetError() => new Error { Code = 1, HttpCode = 400, Message = Error };
+        public Error GetError() => new Error { Message = Error };
     }
 
     public class Message<T> : Message
@@ -60,17 +56,15 @@ namespace Oculus.Platform
         public static UserList Friends { get; } = new();
         public static List<ulong> FriendRequestsLaunched { get; } = new();
 
-        public static Request<User> GetLoggedInUser() => new(Message.MessageType.User_GetLoggedInUser, LoggedInUser, NoUser());
-        public static Request<UserList> GetLoggedInUserFriends() => new(Message.MessageType.User_GetLoggedInUserFriends, Friends, NoUser());
+        public static Request<User> GetLoggedInUser() => new(LoggedInUser, LoggedInUser is null ? "No user is logged in" : null);
+        public static Request<UserList> GetLoggedInUserFriends() => new(Friends, LoggedInUser is null ? "No user is logged in" : null);
         public static void LaunchFriendRequestFlow(ulong userID) => FriendRequestsLaunched.Add(userID);
-        private static string NoUser() => LoggedInUser is null ? "No user is logged in" : null;
     }
 }
 
 namespace Oculus.Platform.Models
 {
     public enum PlatformInitializeResult { Success }
-    public enum UserPresenceStatus { Unknown, OnlineVisible }
     public class PlatformInitialize { public PlatformInitializeResult Result { get; set; } }
     public class UserList : List<User> { }
 
@@ -80,6 +74,6 @@ namespace Oculus.Platform.Models
         public ulong ID { get; set; }
         public string OculusID { get; set; }
         public string Presence { get; set; }
-        public UserPresenceStatus PresenceStatus { get; set; }
+        public string PresenceStatus { get; set; }
     }
 }

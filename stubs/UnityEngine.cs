@@ -23,7 +23,6 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() => FindObjectsOfType<T>().FirstOrDefault();
         public static T[] FindObjectsOfType<T>() => Engine.Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().ToArray();
 
-        // A clone gets new components with the serialized fields copied, then wakes.
         public static T Instantiate<T>(T original) where T : Component
         {
             GameObject copy = new GameObject(original.gameObject.name) { active = false };
@@ -38,8 +37,6 @@ namespace UnityEngine
 
         public static bool operator ==(Object a, Object b) => a is null || a.destroyed ? b is null || b.destroyed : ReferenceEquals(a, b);
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public override bool Equals(object other) => base.Equals(other);
-        public override int GetHashCode() => base.GetHashCode();
     }
 
     public sealed class GameObject : Object
@@ -76,7 +73,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 
-        // The engine's call of a message such as OnTriggerEnter.
         public void SendMessage(string methodName, object value)
         {
             foreach (MonoBehaviour mb in components.OfType<MonoBehaviour>().ToArray()) Engine.Call(mb, methodName, value);
@@ -99,50 +95,30 @@ namespace UnityEngine
         internal readonly List<Transform> children = new();
         public Vector3 position { get; set; }
 
-        public Transform parent
-        {
-            get => _parent;
-            set
-            {
-                _parent = value;
-                value.children.Add(this);
-            }
-        }
+        public Transform parent { get => _parent; set => (_parent = value).children.Add(this); }
     }
 
-    public class Behaviour : Component
-    {
-        public bool enabled { get; set; } = true;
-    }
+    public class Behaviour : Component { public bool enabled { get; set; } = true; }
 
     public class Coroutine
     {
-        internal readonly Stack<IEnumerator> stack = new();
+        internal IEnumerator routine;
         internal MonoBehaviour owner;
         internal bool done;
         private object _wait;
         private float _resumeAt;
-        private int _frame;
-
-        internal void Tick()
-        {
-            if (Engine.Frame > _frame && Time.time >= _resumeAt && !(_wait is Coroutine c && !c.done)) Run();
-        }
+        private int _frame = -1;
 
         internal void Run()
         {
+            if (Engine.Frame <= _frame || Time.time < _resumeAt || _wait is Coroutine { done: false }) return;
             try
             {
-                while (stack.Count > 0)
+                if (routine.MoveNext())
                 {
-                    if (!stack.Peek().MoveNext()) stack.Pop();
-                    else if (stack.Peek().Current is IEnumerator nested) stack.Push(nested);
-                    else
-                    {
-                        (_wait, _frame) = (stack.Peek().Current, Engine.Frame);
-                        _resumeAt = _wait is WaitForSeconds w ? Time.time + w.seconds : 0;
-                        return;
-                    }
+                    (_wait, _frame) = (routine.Current, Engine.Frame);
+                    _resumeAt = _wait is WaitForSeconds w ? Time.time + w.seconds : 0;
+                    return;
                 }
             }
             catch (Exception e) { Debug.LogException(e); }
@@ -150,11 +126,7 @@ namespace UnityEngine
         }
     }
 
-    public class WaitForSeconds
-    {
-        internal readonly float seconds;
-        public WaitForSeconds(float seconds) => this.seconds = seconds;
-    }
+    public class WaitForSeconds { internal readonly float seconds; public WaitForSeconds(float seconds) => this.seconds = seconds; }
 
     public class MonoBehaviour : Behaviour
     {
@@ -162,8 +134,7 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            Coroutine c = new Coroutine { owner = this };
-            c.stack.Push(routine);
+            Coroutine c = new Coroutine { owner = this, routine = routine };
             Engine.Coroutines.Add(c);
             c.Run();
             return c;
@@ -172,10 +143,7 @@ namespace UnityEngine
         public void StopAllCoroutines() => Engine.Coroutines.FindAll(c => c.owner == (object)this).ForEach(c => c.done = true);
     }
 
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject => Activator.CreateInstance<T>();
-    }
+    public class ScriptableObject : Object { public static T CreateInstance<T>() where T : ScriptableObject => Activator.CreateInstance<T>(); }
 
     public class Camera : Behaviour { }
     public class Collider : Component { }
@@ -200,11 +168,7 @@ namespace UnityEngine
         public static int PropertyToID(string name) => _ids.TryGetValue(name, out int id) ? id : _ids[name] = _ids.Count;
     }
 
-    public struct Color
-    {
-        public float r, g, b, a;
-        public static Color black => new Color { a = 1 };
-    }
+    public struct Color { public float r, g, b, a; public static Color black => new Color { a = 1 }; }
 
     public struct Vector2
     {
@@ -236,12 +200,7 @@ namespace UnityEngine
 
     public class SerializeField : Attribute { }
     public abstract class PropertyAttribute : Attribute { }
-    public class CreateAssetMenuAttribute : Attribute
-    {
-        public string fileName { get; set; }
-        public string menuName { get; set; }
-        public int order { get; set; }
-    }
+    public class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } public int order { get; set; } }
 
     // The host's side: builds scenes, fills serialized fields and runs frames.
     public static class Engine
@@ -252,7 +211,6 @@ namespace UnityEngine
         private static bool _building;
         public static int Frame { get; private set; }
 
-        // Builds a scene's objects; Awake waits until all of them exist with their fields filled.
         public static T Build<T>(Func<T> build)
         {
             _building = true;
@@ -286,7 +244,7 @@ namespace UnityEngine
                 }
                 foreach (MonoBehaviour mb in Live()) Call(mb, "FixedUpdate", null);
                 foreach (MonoBehaviour mb in Live()) Call(mb, "Update", null);
-                foreach (Coroutine c in Coroutines.ToArray()) if (!c.done && !c.owner.destroyed) c.Tick();
+                foreach (Coroutine c in Coroutines.ToArray()) if (!c.done && !c.owner.destroyed) c.Run();
                 Coroutines.RemoveAll(c => c.done || c.owner.destroyed);
                 DestroyPending();
             }
@@ -294,7 +252,6 @@ namespace UnityEngine
 
         public static void Run(float seconds) => Step((int)MathF.Ceiling(seconds / Time.deltaTime));
 
-        // Destroys the whole world, so that the next one starts clean.
         public static void Reset()
         {
             Objects.ForEach(Object.Destroy);
@@ -321,9 +278,7 @@ namespace UnityEngine
 
         internal static void Call(MonoBehaviour target, string method, object arg)
         {
-            MethodInfo m = null;
-            for (Type t = target.GetType(); m == null && t != typeof(MonoBehaviour); t = t.BaseType)
-                m = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            MethodInfo m = target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             try { m?.Invoke(target, m.GetParameters().Length == 0 ? null : new[] { arg }); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
         }
@@ -424,7 +379,6 @@ namespace TMPro
         public List<OptionData> options { get; set; } = new();
         public UnityEvent<int> onValueChanged { get; } = new();
 
-        // A pick raises onValueChanged.
         public int value
         {
             get => _value;
@@ -450,7 +404,6 @@ namespace UnityEngine.XR.Interaction.Toolkit
         public void CancelInteractorSelection(IXRSelectInteractor interactor) => interactor.interactablesSelected.Clear();
     }
 
-    // A hand: it registers with its manager as it wakes and holds what it selects.
     public class XRBaseInteractor : MonoBehaviour, IXRSelectInteractor
     {
         public XRInteractionManager interactionManager;

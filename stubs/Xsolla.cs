@@ -18,7 +18,6 @@ namespace Xsolla.Demo
     {
         public enum AttributesError { None, NotFound }
 
-        // Set once a user has signed in.
         public static UserAttributes Instance { get; set; }
         public static bool IsExist => Instance != null;
         public List<UserAttribute> Attributes { get; } = new();
