@@ -26,8 +26,8 @@ public class NetworkPlayer : NetworkBehaviour
         set
         {
             _roomAdmin = value;
-            AdminPanel panel = FindObjectOfType<AdminPanel>();
-            if (IsLocalPlayer && panel != null)
+            AdminPanel panel = IsLocalPlayer ? FindObjectOfType<AdminPanel>() : null;
+            if (panel != null)
             {
                 panel.OnRoomAdminChanged();
             }
