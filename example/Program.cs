@@ -1,6 +1,4 @@
-// The host's (Unity's) part: builds what the server's scene ("server") or a client's scenes ("client")
-// hold, fills their serialized fields, stands in for what reaches this process from outside (players
-// connecting, the server's networked objects, the player's picks) and runs frames for a few seconds.
+// The host's (Unity's) part: builds the server's or a client's scenes and runs frames for a few seconds.
 using System.Collections.Generic;
 using System.IO;
 using MasterServerToolkit.MasterServer;

@@ -84,6 +84,7 @@ public class AdminPanel : MonoBehaviour
         if (_interactor != null)
         {
             _interactor.AdminPanelServer.MadePublic.OnValueChanged -= OnMadePublicChanged;
+            _interactor.AdminPanelServer.JoinCodeChanged -= OnJoinCodeChanged;
         }
         if(_layoutPicker != null)
         {
@@ -150,7 +151,7 @@ public class AdminPanel : MonoBehaviour
     {
         // Interactability follows admin rights, so losing admin locks every control.
         bool localPlayerIsRoomAdmin = PlayerUtils.LocalPlayer.Network.RoomAdmin;
-        UpdateInteractableState(localPlayerIsRoomAdmin);
+        UpdateInteractableState(localPlayerIsRoomAdmin && !ClientMasterInteractor.Instance.GameInfo.Properties.AsBool("mst.roomIsPublic", false));
     }
 
     private void UploadCustomLayout()

@@ -148,10 +148,8 @@ public class MatchmakingFilters : ScriptableObject
             props.Add("quick");
         }
 
-        if (roomInfo.IsPublic)
+        if (roomInfo.IsPublic && UserAttributes.IsExist)
         {
-            // Unlike the other builders, this assumes UserAttributes.Instance exists whenever the
-            // room is public.
             UserAttribute attribute = UserAttributes.Instance.GetAttribute("Matches", out UserAttributes.AttributesError _);
 
             if (attribute is null)

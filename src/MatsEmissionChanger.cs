@@ -24,6 +24,7 @@ public class MatsEmissionChanger : MonoBehaviour
     [SerializeField]  private List<TargetMaterial> _materials = new List<TargetMaterial>();
     [SerializeField]  private List<TargetScene> _emissionEnabledLevels = new List<TargetScene>();
     private int _colorParamId;
+    private readonly List<Color> _emissionColors = new List<Color>();
 
     private void Start()
     {
@@ -33,6 +34,7 @@ public class MatsEmissionChanger : MonoBehaviour
         }
         // Cached ID avoids a string lookup on every SetColor.
         _colorParamId = Shader.PropertyToID("_EmissionColor");
+        _materials.ForEach(m => _emissionColors.Add(m.Material.GetColor("_EmissionColor")));
         SceneManager.sceneLoaded += OnSceneLoaded;
         // sceneLoaded does not fire for the scene already open, so the current one is applied by
         // hand.
@@ -41,6 +43,7 @@ public class MatsEmissionChanger : MonoBehaviour
 
     private void OnDestroy()
     {
+        SceneManager.sceneLoaded -= OnSceneLoaded;
         // Materials are shared assets, so emission is reset to black on destroy to avoid leaving
         // them lit.
         for (int i = 0; i < _materials.Count; i++)
@@ -83,12 +86,8 @@ public class MatsEmissionChanger : MonoBehaviour
             Utils.W1Frame(() =>
             {
                 _materials[curId].Material.EnableKeyword("_EMISSION");
-                // Enabled state keeps the material's existing emission color; only the off state
-                // forces black.
-                if (state == false)
-                {
-                    _materials[curId].Material.SetColor(_colorParamId, Color.black);
-                }
+                // Enabled state restores the emission color found at start; the off state forces black.
+                _materials[curId].Material.SetColor(_colorParamId, state ? _emissionColors[curId] : Color.black);
             });
         }
     }

@@ -218,6 +218,7 @@ public class ClientTests : World
         AdminPanel panel = Host.ClientScenes(Layouts);
         PlayerUtils.LocalPlayer.Network.RoomAdmin = true;
         Get<Button>(panel, "_goPublicButton").onClick.Invoke();
+        PlayerUtils.LocalPlayer.Network.RoomAdmin = true;
         AssertLocked(panel, true);
         Assert.True(ClientMasterInteractor.Instance.GameInfo.Properties.AsBool("mst.roomIsPublic") && Find<AdminPanelServer>().MadePublic.Value);
         Assert.True(Mst.Server.Rooms.Current.Options.IsPublic && DestroysItself(panel));
@@ -292,7 +293,9 @@ public class ClientTests : World
         SceneManager.LoadScene("Dark", LoadSceneMode.Additive);
         Engine.Step();
         Assert.Equal(Color.black, lit.GetColor("_EmissionColor"));
-        lit.SetColor(Shader.PropertyToID("_EmissionColor"), red);
+        SceneManager.LoadScene("Lit", LoadSceneMode.Additive);
+        Engine.Step();
+        Assert.Equal(red, lit.GetColor("_EmissionColor"));
         Object.Destroy(changer.gameObject);
         Network().StartServer();
         Changer(onServer);
@@ -431,7 +434,8 @@ public class FiltersTests : World
         props = Create(new RoomInfo { IsPublic = true, ModesInfo = { ranked, casual } }, false, "10.0.0.5:7777");
         Assert.Equal(("Duel|Party", "ANY", "10.0.0.5:7777"), (props.AsString("roomMode"), props.AsString("ranked"), props.AsString("gamesToExclude")));
         Assert.True(props.Has("newbie"));
+        UserAttributes.Instance = null;
         props = Create(new RoomInfo { IsPublic = true, IsQuick = true, ModesInfo = { ranked } }, false);
-        Assert.True(props.Has("quick") && !props.Has("roomMode") && !props.Has("ranked"));
+        Assert.True(props.Has("quick") && !props.Has("roomMode") && !props.Has("ranked") && !props.Has("newbie"));
     }
 }
