@@ -34,7 +34,7 @@ public class MatsEmissionChanger : MonoBehaviour
         }
         // Cached ID avoids a string lookup on every SetColor.
         _colorParamId = Shader.PropertyToID("_EmissionColor");
-        _materials.ForEach(m => _emissionColors.Add(m.Material.GetColor("_EmissionColor")));
+        _materials.ForEach(m => _emissionColors.Add(m.Material.GetColor(_colorParamId)));
         SceneManager.sceneLoaded += OnSceneLoaded;
         // sceneLoaded does not fire for the scene already open, so the current one is applied by
         // hand.

@@ -154,7 +154,8 @@ namespace UnityEngine
     {
         private readonly Dictionary<object, object> _values = new();
         public void SetColor(int nameID, Color value) => _values[nameID] = value;
-        public Color GetColor(string name) => (Color)_values.GetValueOrDefault(Shader.PropertyToID(name), default(Color));
+        public Color GetColor(int nameID) => (Color)_values.GetValueOrDefault(nameID, default(Color));
+        public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
         public void SetTexture(string name, Texture2D value) => _values[name] = value;
         public Texture2D GetTexture(string name) => (Texture2D)_values.GetValueOrDefault(name);
         public void EnableKeyword(string keyword) => _values[keyword] = true;
