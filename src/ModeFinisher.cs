@@ -1,4 +1,5 @@
 using System.Collections;
+using MasterServerToolkit.MasterServer;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -25,16 +26,16 @@ public class ModeFinisher : MonoBehaviour
 
     public void Finish()
     {
-        Logger.Log("[ModeFinisher] In Finish");
+        Logger.Log($"{_logStart} In Finish");
 
         _game.DedicatedServer.UpdateInTransitionState(true);
         System.Action targetAction = Exit;
         int finalReloadsLimit = _reloadsAmountLimit;
 
         // -1 means no command-line limit was passed, so the serialized limit stays in effect.
-        if (MasterServerToolkit.MasterServer.Mst.Args.RoomReloadsLimit != -1) // Means this argument wasn't passed
+        if (Mst.Args.RoomReloadsLimit != -1)
         {
-            finalReloadsLimit = MasterServerToolkit.MasterServer.Mst.Args.RoomReloadsLimit;
+            finalReloadsLimit = Mst.Args.RoomReloadsLimit;
         }
         bool belowLimit = _reloads < finalReloadsLimit;
 
@@ -42,7 +43,7 @@ public class ModeFinisher : MonoBehaviour
 
         // Persistent rooms always reload; others need two or more players, an up-to-date version
         // and reloads under the limit.
-        if (MasterServerToolkit.MasterServer.Mst.Args.RoomPersistent || (PlayersRegistry.Count > 1 && _versionValidator.UpToDate && belowLimit))
+        if (Mst.Args.RoomPersistent || (PlayersRegistry.Count > 1 && _versionValidator.UpToDate && belowLimit))
         {
             targetAction = ReloadGameMode;
             finalDelay = _reloadDelay;
@@ -52,7 +53,7 @@ public class ModeFinisher : MonoBehaviour
         {
             // Rechecked after the delay, since players may have left meanwhile; belowLimit keeps
             // its earlier value.
-            if (targetAction == (System.Action)ReloadGameMode && !MasterServerToolkit.MasterServer.Mst.Args.RoomPersistent && !(PlayersRegistry.Count > 1 && _versionValidator.UpToDate && belowLimit))
+            if (targetAction == (System.Action)ReloadGameMode && !Mst.Args.RoomPersistent && !(PlayersRegistry.Count > 1 && _versionValidator.UpToDate && belowLimit))
             {
                 targetAction = Exit;
             }
@@ -62,7 +63,7 @@ public class ModeFinisher : MonoBehaviour
 
     private void Exit()
     {
-        Logger.Log("[ModeFinisher] Sending Quit Event");
+        Logger.Log($"{_logStart} Sending Quit Event");
         _game.GameMode.ClientServerInteractor.SendQuitEvent();
     }
 
@@ -81,18 +82,18 @@ public class ModeFinisher : MonoBehaviour
 
     private IEnumerator ReloadRoutine()
     {
-        Logger.Log("======================= [ModeFinisher] RELOAD STARTED!");
+        Logger.Log($"======================= {_logStart} RELOAD STARTED!");
         _reloading = true;
         ReloadStarted?.Invoke();
 
-        Logger.Log("[ModeFinisher] Destroying non-player network objects");
+        Logger.Log($"{_logStart} Destroying non-player network objects");
         // Starting to load the new scene
         NetworkSceneLoader.Instance.LoadLevel(_reloadScene, UnityEngine.SceneManagement.LoadSceneMode.Additive);
         
         // Waiting for new scene to become Active
         yield return StartCoroutine(Utils.WaitUntilSceneIsActiveRoutine(_reloadScene));
 
-        Logger.Log("[ModeFinisher] Moving all players to CommonRoom");
+        Logger.Log($"{_logStart} Moving all players to CommonRoom");
         // Telling the CommonRoom to restart the mode
         _game.GameMode.ClientServerInteractor.NetworkRestart();
 
@@ -106,7 +107,7 @@ public class ModeFinisher : MonoBehaviour
             allLoaded = true;
             for (int i = 0; i < PlayersRegistry.Count; i++)
             {
-                Player player = (Player)PlayersRegistry.Players[i];
+                Player player = PlayersRegistry.Players[i];
                 // Null entries and players who already loaded are skipped.
                 if (player == null || player.Network.RestartLevelLoaded)
                 {
@@ -130,27 +131,27 @@ public class ModeFinisher : MonoBehaviour
             }
         }
         
-        Logger.Log("[ModeFinisher] Destroying old GameMode");
+        Logger.Log($"{_logStart} Destroying old GameMode");
         // Destroying the old GameMode
         _game.GameMode.Despawn();
 
         // Short pause after despawning the old mode before the server restarts the scene.
         yield return Utils.WaitForSeconds(0.5f);
 
-        Logger.Log("[ModeFinisher] Loading CommonRoom & Spawning new GameMode");
+        Logger.Log($"{_logStart} Loading CommonRoom & Spawning new GameMode");
         // Requesting the DedicatedServer to restart the scene.
         // New GameMode should get spawned
         _game.DedicatedServer.Restart();
 
         // Waiting until new GameMode is working
         yield return Utils.WaitForSeconds(6f);
-        Logger.Log("[ModeFinisher] Opening Room");
+        Logger.Log($"{_logStart} Opening Room");
         _game.DedicatedServer.OpenRoom(false);
         // Clears the in-transition state set at the start of Finish.
         _game.DedicatedServer.UpdateInTransitionState();
 
         _reloading = false;
-        Logger.Log("======================= [ModeFinisher] RELOAD FINISHED!");
+        Logger.Log($"======================= {_logStart} RELOAD FINISHED!");
         ReloadFinished?.Invoke();
     }
 }
