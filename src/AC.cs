@@ -66,8 +66,8 @@ public class AC : MonoBehaviour
             Logger.Log($"{_logStart} [Player {NetworkPlayer.OwnerClientId}] Start area distance violation detected!");
             NetworkPlayer.MoveToPointClientRpc(NetworkPlayer.TargetStartPos, flash: true);
             _tpInProcess = true;
-            // Clear the flag after 1, giving the client time to apply the move before distance is
-            // measured again.
+            // Clear the flag after 1 second, giving the client time to apply the move before distance
+            // is measured again.
             Utils.WaitAndPerform(1
                 , () => 
                 { 
@@ -156,8 +156,7 @@ public class AC : MonoBehaviour
         if (NetworkPlayer.InTeam == false) return;
 
         // Start area check
-        bool startAreaCheck = !(state is FirstPreparation) && state is Preparation;
-        _startAreaCheck = startAreaCheck;
+        _startAreaCheck = !(state is FirstPreparation) && state is Preparation;
 
         // Looked up lazily because team membership is only known once a mode state arrives.
         if (_startArea == null)

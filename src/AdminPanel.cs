@@ -110,7 +110,7 @@ public class AdminPanel : MonoBehaviour
                 InitSettings();
             }
 
-            Logger.Log("[AdminPanel] Initialized!");
+            Logger.Log($"{_logStart} Initialized!");
         }
     }
 
@@ -141,8 +141,7 @@ public class AdminPanel : MonoBehaviour
 
     private void OnMadePublicChanged(bool prev, bool cur)
     {
-        bool state = !cur;
-        UpdateInteractableState(state);
+        UpdateInteractableState(!cur);
         // Keeps the room property in step so a panel created later for this room destroys itself.
         ClientMasterInteractor.Instance.GameInfo.Properties.Set("mst.roomIsPublic", cur);
     }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
 using UnityEngine;
-using UnityEngine.Events;
 
 /// <summary>
 /// Client-only component that turns emission on for the listed materials in configured scenes and
@@ -48,9 +47,7 @@ public class MatsEmissionChanger : MonoBehaviour
         // them lit.
         for (int i = 0; i < _materials.Count; i++)
         {
-            int curId = i;
-            Color black = Color.black;
-            _materials[curId].Material.SetColor(_colorParamId, black);
+            _materials[i].Material.SetColor(_colorParamId, Color.black);
         }
     }
 
