@@ -109,9 +109,8 @@ public class MatchmakingFilters : ScriptableObject
         }
         props.Add("mst.roomIsPublic", roomInfo.IsPublic);
 
-        // Non-short-circuit AND, so both operands are always evaluated; a private room is only
-        // matched by exact name when joining.
-        if (!roomInfo.IsPublic & onlyJoin)
+        // A private room is only matched by exact name when joining.
+        if (!roomInfo.IsPublic && onlyJoin)
         {
             Logger.Log(_logStart + " Adding " + roomInfo.Name + " name to filters!");
             props.Add("mst.roomName", roomInfo.Name);

@@ -126,11 +126,11 @@ public class MetaAuth : MonoBehaviour
                 return;
             }
             bool alreadyFriends = false;
-            UserList normalUserList = msg.Data;
+            UserList friends = msg.Data;
             // Requests to users already on the list stop here and never open the platform flow.
-            for (int i = 0; i < normalUserList.Count; i++)
+            for (int i = 0; i < friends.Count; i++)
             {
-                if (userID == normalUserList[i].ID)
+                if (userID == friends[i].ID)
                 {
                     alreadyFriends = true;
                     break;
